@@ -33,13 +33,16 @@ namespace ASP {
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        protected void Application_BeginRequest(object sender, EventArgs e) {
+        protected void Application_AcquireRequestState(object sender, EventArgs e) {
             // Any missing or non-"1" portal status, including a missing session value that throws,
             // sends the request to Portal.aspx.
             try {
                 if (Session["s_PortalStatus"].ToString() != "1") {
                     Server.Transfer("Portal.aspx");
                 }
+            } catch (System.Threading.ThreadAbortException) {
+                // Server.Transfer ends the request by throwing this; it must pass through.
+                throw;
             } catch {
                 Server.Transfer("Portal.aspx");
             }  
@@ -99,7 +102,7 @@ namespace ASP {
             Session["s_PortalSyncDir"]            = (string)settings_xml.Element("Server").Element("s_PortalSyncDir")                    ?? String.Empty;
             Session["s_ExpressionFilter"]         = (string)settings_xml.Element("Server").Element("s_ExpressionFilter")                 ?? "0";
             // A missing s_PortalStatus counts as "1", which lets requests through the check in
-            // Application_BeginRequest.
+            // Application_AcquireRequestState.
             Session["s_PortalStatus"]             = (string)settings_xml.Element("Server").Element("s_PortalStatus")                     ?? "1";
             Session["s_SupremeUserId"]            = (string)settings_xml.Element("Server").Element("s_SupremeUserId")                    ?? String.Empty;
             

@@ -83,7 +83,7 @@ namespace ASP
 		[DebuggerNonUserCode]
 		private HtmlHead __BuildControlHead()
 		{
-			HtmlHead htmlHead = new HtmlHead("Error Page");
+			HtmlHead htmlHead = new HtmlHead("head");
 			HtmlTitle ctrl = __BuildControlQ();
 			IParserAccessor parserAccessor = htmlHead;
 			parserAccessor.AddParsedSubObject(ctrl);
