@@ -37,6 +37,7 @@ namespace Tests {
 
                 Assert.Equal(new[] { "0|" }, visitor.Call("update_other_user", "|ann|new@example.org|Ann Example|1 Main Street|7|account A|0|1|"));
                 Assert.Equal("4", Field(visitor.Call("select_user_active_other_level", ann, "0"), 0, 0));
+                Assert.StartsWith("1|", visitor.Call("update_other_user", "|nobody|x|x|x|1|x|0|0|")[0]);
 
                 Assert.Equal(new[] { "0|" }, visitor.Call("reset_other_user", "|ann||||||||"));
                 Assert.Equal("", Field(visitor.Call("select_user_record", "|" + ann), 1, 5));

@@ -71,10 +71,10 @@ CREATE PROCEDURE Users(
     IN strWhere VARCHAR(256), OUT returnValue VARCHAR(256), OUT returnStatus VARCHAR(1))
 BEGIN
     SET returnStatus = '0', returnValue = '';
-    CASE strSPControl
-    WHEN 'select_all_user_ids' THEN
+    CASE
+    WHEN strSPControl = 'select_all_user_ids' THEN
         SELECT CAST(iUserID AS CHAR) AS iUserID FROM Users ORDER BY iUserID;
-    WHEN 'insert_user' THEN
+    WHEN strSPControl = 'insert_user' THEN
         IF EXISTS (SELECT 1 FROM Users WHERE sUserName = strUsername) THEN
             SET returnStatus = '1', returnValue = 'user name taken';
         ELSE
@@ -83,29 +83,23 @@ BEGIN
             VALUES (strUsername, strEmail, strFullname, strAddress, strWhere, strLocalID, strAccountInfo,
                     strGroupID, strActive, NOW(), NOW());
         END IF;
-    WHEN 'reset_other_user' THEN
+    WHEN strSPControl = 'reset_other_user' THEN
         IF NOT EXISTS (SELECT 1 FROM Users WHERE sUserName = strUsername) THEN
             SET returnStatus = '1', returnValue = 'no such user';
         ELSE
             UPDATE Users SET sPassword = NULLIF(strWhere, ''), tDateModified = NOW() WHERE sUserName = strUsername;
         END IF;
-    WHEN 'update_other_user' THEN
-        IF NOT EXISTS (SELECT 1 FROM Users WHERE sUserName = strUsername) THEN
-            SET returnStatus = '1', returnValue = 'no such user';
-        ELSE
-            UPDATE Users SET sEmail = strEmail, sFullName = strFullname, sAddress = strAddress, iLocalID = strLocalID,
-                             sAccountInfo = strAccountInfo, iGroupID = strGroupID, sActive = strActive, tDateModified = NOW()
-            WHERE sUserName = strUsername;
-        END IF;
-    WHEN 'update_user' THEN
-        IF NOT EXISTS (SELECT 1 FROM Users WHERE sUserName = strUsername AND sPassword = strWhere) THEN
+    WHEN strSPControl IN ('update_user', 'update_other_user') THEN
+        -- update_other_user changes another user's record without that user's password.
+        IF NOT EXISTS (SELECT 1 FROM Users WHERE sUserName = strUsername
+                       AND (strSPControl = 'update_other_user' OR sPassword = strWhere)) THEN
             SET returnStatus = '1', returnValue = 'no such user or wrong password';
         ELSE
             UPDATE Users SET sEmail = strEmail, sFullName = strFullname, sAddress = strAddress, iLocalID = strLocalID,
                              sAccountInfo = strAccountInfo, iGroupID = strGroupID, sActive = strActive, tDateModified = NOW()
             WHERE sUserName = strUsername;
         END IF;
-    WHEN 'delete_user' THEN
+    WHEN strSPControl = 'delete_user' THEN
         IF NOT EXISTS (SELECT 1 FROM Users WHERE sUserName = strUsername AND sPassword = strWhere) THEN
             SET returnStatus = '1', returnValue = 'no such user or wrong password';
         ELSE
