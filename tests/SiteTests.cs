@@ -72,9 +72,9 @@ namespace Tests {
         [Fact]
         public void ErrorPageShowsTheMessageStoredInTheSession() {
             using (var visitor = new Visitor()) {
-                visitor.Page("set=exceptionMessage&v=Disk%20full");
+                visitor.Page("set=exceptionMessage&v=" + Uri.EscapeDataString("Disk full: < 1 MB free"));
                 string page = visitor.Get("/errorpagebase.aspx");
-                Assert.Contains("Disk full", page);
+                Assert.Contains("Disk full: &lt; 1 MB free", page);
                 Assert.DoesNotContain(DefaultErrorText, page);
             }
         }

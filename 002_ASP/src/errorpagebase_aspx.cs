@@ -42,10 +42,10 @@ namespace ASP
 		{
 			// Convert.ToString turns a missing session entry into an empty string, so the label
 			// keeps its preset text only when nothing was stored. Any stored message replaces that
-			// text.
+			// text, HTML-encoded, since a Label writes its text as markup.
 			if (Convert.ToString(Session["exceptionMessage"]) != string.Empty)
 			{
-				ErrorTextLabel.Text = Session["exceptionMessage"].ToString();
+				ErrorTextLabel.Text = HttpUtility.HtmlEncode(Session["exceptionMessage"].ToString());
 			}
 		}
 
