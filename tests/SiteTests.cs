@@ -43,6 +43,11 @@ namespace Tests {
                     Assert.Equal(new[] { "2", "1", "1", new string('a', 160), "", "PR20105a.jpg0205b.png" }, session.Skip(4).Take(6));
                     Assert.Equal(new[] { "110000", "Reg file error", "1" }, session.Skip(10));
                 }
+                // A first page in a folder without images\menu and images\slider starts the session too.
+                File.Copy(Visitor.Path("call.aspx"), Visitor.Path("sub/call.aspx"), true);
+                using (var visitor = new Visitor()) {
+                    Assert.Equal("0\nPR0\n", visitor.Get("/sub/call.aspx?s=s_MenuFolders&s=s_Slider"));
+                }
                 Assert.Contains(XElement.Load(Visitor.Path("settings_global/log.xml")).Elements("Event"),
                     e => e.Value.EndsWith("|Found header.txt and empty file."));
             } finally {
@@ -66,6 +71,13 @@ namespace Tests {
             }
             using (var visitor = new Visitor()) {
                 Assert.Equal(new[] { "1" }, visitor.Session("s_PortalStatus"));
+                // A handler without session state is not sent to the portal: an unknown resource
+                // is an error.
+                Assert.Contains(DefaultErrorText, visitor.Get("/WebResource.axd?d=unknown"));
+            }
+            // A client that sends no User-Agent starts a session too.
+            using (var client = new System.Net.Http.HttpClient()) {
+                Assert.Equal("1\n", client.GetStringAsync(Visitor.Url + "/call.aspx?s=s_PortalStatus").Result);
             }
         }
 

@@ -35,9 +35,10 @@ namespace ASP {
         /// <param name="e"></param>
         protected void Application_AcquireRequestState(object sender, EventArgs e) {
             // Any missing or non-"1" portal status, including a missing session value that throws,
-            // sends the request to Portal.aspx.
+            // sends the request to Portal.aspx. A request whose handler takes no session state has
+            // no status to check and passes.
             try {
-                if (Session["s_PortalStatus"].ToString() != "1") {
+                if (Context.Session != null && Session["s_PortalStatus"].ToString() != "1") {
                     Server.Transfer("Portal.aspx");
                 }
             } catch (System.Threading.ThreadAbortException) {
@@ -56,7 +57,7 @@ namespace ASP {
         void Session_Start(object sender, EventArgs e) {
             // IndexOf must be greater than zero, so a user agent that starts with "AppleWebKit"
             // does not clear the adapters.
-            if (Request.UserAgent.IndexOf("AppleWebKit") > 0) {
+            if (Request.UserAgent != null && Request.UserAgent.IndexOf("AppleWebKit") > 0) {
                 Request.Browser.Adapters.Clear();
             }
             string pageUserHostAddress = Request.UserHostAddress;
@@ -252,11 +253,11 @@ namespace ASP {
 
             string sitePath = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString();
             // Every subfolder of images\menu gets a numbered key s_MenuFolder1, s_MenuFolder2 and
-            // so on, in the order GetDirectories returns them.
+            // so on, in the order GetDirectories returns them; without the folder the count is 0.
             System.IO.DirectoryInfo menuFolder = new System.IO.DirectoryInfo(sitePath + @"\images\menu");
             int folderCount = 0;
 
-            if (menuFolder != null) {
+            if (menuFolder.Exists) {
                 foreach (System.IO.DirectoryInfo subFolder in menuFolder.GetDirectories()) {
                     folderCount++;
                     Session["s_MenuFolder" + folderCount.ToString()] = subFolder.Name;
@@ -648,11 +649,12 @@ namespace ASP {
 
                 int itemp1 = 0, itemp2 = 0;
 
-                StreamReader sr = new StreamReader(target);
+                StreamReader sr;
                 string strS1 = string.Empty;
                 sr = new StreamReader(target);
 
                 strS1 = sr.ReadToEnd();
+                sr.Close();
 
                 // The markers are found case-insensitively; itemp1 then moves to the ">" that
                 // closes "<!--start-->", so the text returned begins just after the marker.
@@ -1747,6 +1749,7 @@ namespace ASP {
                     // Only the first line is used, cut to 160 characters; an empty first line is
                     // logged instead.
                     line = tr.ReadLine();
+                    tr.Close();
 
                     if (line.Length > 0) {
                         if (line.Length > 160) {
@@ -1777,6 +1780,7 @@ namespace ASP {
                     TextReader tr = new StreamReader(fileXML2);
 
                     line2 = tr.ReadLine();
+                    tr.Close();
 
                     if (line2.Length > 0) {
                         // The header keeps at most the first 874 characters of its first line.

@@ -9,7 +9,8 @@ namespace ASP {
     public class _Globals {
 
         /// <summary>
-        /// Lists the files of a folder that have one of the given extensions, sorted by name.
+        /// Lists the files of a folder that have one of the given extensions, sorted by name; a
+        /// missing folder has none.
         /// Row 0, column 0 holds the number of files plus one; each file takes a row from 1 onward,
         /// with its text in column 3 and its name in column 4.
         /// </summary>
@@ -18,7 +19,7 @@ namespace ASP {
         /// <param name="strTestBlock"></param>
         /// <returns></returns>
         public string[,] get_sorted_file_names(string strFolder, string[] strExtension, string strTestBlock) {
-            string[] files = Directory.GetFiles(strFolder)
+            string[] files = (Directory.Exists(strFolder) ? Directory.GetFiles(strFolder) : new string[0])
                 .Where(f => strExtension.Contains(Path.GetExtension(f).TrimStart('.'), StringComparer.OrdinalIgnoreCase))
                 .OrderBy(f => Path.GetFileName(f), StringComparer.Ordinal)
                 .ToArray();
