@@ -31,9 +31,7 @@ namespace ASP
 			// instance through the static fields.
 			if (!__initialized)
 			{
-				string[] array2 = new string[1];
-				array2[0] = "/errorpagebase.aspx";
-				__fileDependencies = GetWrappedFileDependencies(array2);
+				__fileDependencies = GetWrappedFileDependencies(new string[] { "/errorpagebase.aspx" });
 				__initialized = true;
 			}
 		}
@@ -54,7 +52,7 @@ namespace ASP
 		protected global_asax ApplicationInstance => (global_asax)base.Context.ApplicationInstance;
 
 		[DebuggerNonUserCode]
-		private HtmlTitle __BuildControlQ()
+		private HtmlTitle __BuildControlTitle()
 		{
 			HtmlTitle htmlTitle = new HtmlTitle();
 			((IParserAccessor)htmlTitle).AddParsedSubObject(new LiteralControl("Error Page"));
@@ -62,7 +60,7 @@ namespace ASP
 		}
 
 		[DebuggerNonUserCode]
-		private HtmlLink __BuildControlr()
+		private HtmlLink __BuildControlStyleSheetLink()
 		{
 			HtmlLink htmlLink = new HtmlLink();
 			htmlLink.Href = "~/Styles/styles.css";
@@ -72,7 +70,7 @@ namespace ASP
 		}
 
 		[DebuggerNonUserCode]
-		private HtmlLink __BuildControlS()
+		private HtmlLink __BuildControlIconLink()
 		{
 			HtmlLink htmlLink = new HtmlLink();
 			((IAttributeAccessor)htmlLink).SetAttribute("rel", "Shortcut Icon");
@@ -84,13 +82,10 @@ namespace ASP
 		private HtmlHead __BuildControlHead()
 		{
 			HtmlHead htmlHead = new HtmlHead("head");
-			HtmlTitle ctrl = __BuildControlQ();
 			IParserAccessor parserAccessor = htmlHead;
-			parserAccessor.AddParsedSubObject(ctrl);
-			HtmlLink ctrl2 = __BuildControlr();
-			parserAccessor.AddParsedSubObject(ctrl2);
-			HtmlLink ctrl3 = __BuildControlS();
-			parserAccessor.AddParsedSubObject(ctrl3);
+			parserAccessor.AddParsedSubObject(__BuildControlTitle());
+			parserAccessor.AddParsedSubObject(__BuildControlStyleSheetLink());
+			parserAccessor.AddParsedSubObject(__BuildControlIconLink());
 			return htmlHead;
 		}
 
@@ -117,8 +112,7 @@ namespace ASP
 			htmlForm.ID = "form1";
 			IParserAccessor parserAccessor = htmlForm;
 			parserAccessor.AddParsedSubObject(new LiteralControl("\n            "));
-			Label ctrl = __BuildControlErrorTextLabel();
-			parserAccessor.AddParsedSubObject(ctrl);
+			parserAccessor.AddParsedSubObject(__BuildControlErrorTextLabel());
 			parserAccessor.AddParsedSubObject(new LiteralControl("\n                \n        "));
 			return htmlForm;
 		}
@@ -133,11 +127,9 @@ namespace ASP
 			// The literal markup and controls are added in document order, which is the order they
 			// render.
 			parserAccessor.AddParsedSubObject(new LiteralControl("\n\n<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\n\n<html xmlns=\"http://www.w3.org/1999/xhtml\">\n"));
-			HtmlHead ctrl = __BuildControlHead();
-			parserAccessor.AddParsedSubObject(ctrl);
+			parserAccessor.AddParsedSubObject(__BuildControlHead());
 			parserAccessor.AddParsedSubObject(new LiteralControl("\n<body>\n    \n    "));
-			HtmlForm ctrl2 = __BuildControlform1();
-			parserAccessor.AddParsedSubObject(ctrl2);
+			parserAccessor.AddParsedSubObject(__BuildControlform1());
 			parserAccessor.AddParsedSubObject(new LiteralControl("\n</body>\n</html>\n"));
 		}
 
