@@ -60,9 +60,6 @@ namespace ASP {
             if (Request.UserAgent != null && Request.UserAgent.IndexOf("AppleWebKit") > 0) {
                 Request.Browser.Adapters.Clear();
             }
-            string pageUserHostAddress = Request.UserHostAddress;
-            string referURL = Request.ServerVariables["HTTP_REFERER"];
-            
 
            //read the configuration file
             global_settings_read(); 
@@ -122,7 +119,7 @@ namespace ASP {
             Session["s_TitleTextColor"]           = (string)settings_xml.Element("Page_Header").Element("s_TitleTextColor")             ?? String.Empty;
             Session["s_TitleTextBackColor"]       = (string)settings_xml.Element("Page_Header").Element("s_TitleTextBackColor")         ?? String.Empty;
             
-            Session["s_UpDown"]                            = (bool)true;
+            Session["s_UpDown"]                            = true;
             Session["s_StaticRefreshOption"]               = "0";
             Session["s_UserTimeout"]                       = "1";
             Session["s_Status"]                            = "0";
@@ -229,7 +226,7 @@ namespace ASP {
 
             // This is the folder of the page that started the session, so every folder path built
             // from it depends on which page was requested first.
-            Session["t_ProjectPath"]                       = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString();
+            Session["t_ProjectPath"]                       = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath);
 
 
             // strArrayEnviro returns ten strings; the first five are single-character flags and
@@ -251,7 +248,7 @@ namespace ASP {
             get_meta_files();
             get_slider_files();
 
-            string sitePath = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString();
+            string sitePath = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath);
             // Every subfolder of images\menu gets a numbered key s_MenuFolder1, s_MenuFolder2 and
             // so on, in the order GetDirectories returns them; without the folder the count is 0.
             System.IO.DirectoryInfo menuFolder = new System.IO.DirectoryInfo(sitePath + @"\images\menu");
@@ -277,8 +274,7 @@ namespace ASP {
             // A missing gallery folder throws DirectoryNotFoundException, which leaves
             // s_GalleryFound empty and s_GalleryFolders unset.
             try {
-                string galleryPath = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString();
-                System.IO.DirectoryInfo galleryFolder = new System.IO.DirectoryInfo(galleryPath + @"\images\gallery");
+                System.IO.DirectoryInfo galleryFolder = new System.IO.DirectoryInfo(sitePath + @"\images\gallery");
                 folderCount = 0;
                 if (galleryFolder != null) {
                     foreach (System.IO.DirectoryInfo subFolder in galleryFolder.GetDirectories()) {
@@ -291,16 +287,14 @@ namespace ASP {
                     Session["s_GalleryFound"] = "1";
                 }
                 Session["s_GalleryFolders"] = folderCount.ToString();
-            } catch (System.IO.DirectoryNotFoundException ex) {
-                ex.ToString();
+            } catch (System.IO.DirectoryNotFoundException) {
             }
 
 
             // Documents
             Session["s_DocumentsFound"] = string.Empty;
             try {
-                string documentPath = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString();
-                System.IO.DirectoryInfo documentFolder = new System.IO.DirectoryInfo(documentPath + @"\documents");
+                System.IO.DirectoryInfo documentFolder = new System.IO.DirectoryInfo(sitePath + @"\documents");
                 folderCount = 0;
                 if (documentFolder != null) {
                     foreach (System.IO.DirectoryInfo subFolder in documentFolder.GetDirectories()) {
@@ -315,8 +309,7 @@ namespace ASP {
                     Session["s_DocumentsFound"] = "1";
                 }
                 Session["s_DocumentFolders"] = folderCount.ToString();
-            } catch (System.IO.DirectoryNotFoundException ex) {
-                ex.ToString();
+            } catch (System.IO.DirectoryNotFoundException) {
             }
 
 
@@ -326,8 +319,7 @@ namespace ASP {
             string[] categoryEditions = new string[] { "2", "3", "4" };
             if (categoryEditions.Contains(Session["s_SiteStatus"].ToString())) {
                 try {
-                    string categoryPath = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString();
-                    System.IO.DirectoryInfo categoryFolder = new System.IO.DirectoryInfo(categoryPath + @"\images\categories\");
+                    System.IO.DirectoryInfo categoryFolder = new System.IO.DirectoryInfo(sitePath + @"\images\categories\");
                     if (categoryFolder != null) {
                         int categoryCount = 0;
                         // Keys take the form s_Category{n}_{m}; for the second category holding
@@ -335,8 +327,7 @@ namespace ASP {
                         // s_CategoryItems2 is "3".
                         foreach (System.IO.DirectoryInfo category in categoryFolder.GetDirectories()) {
                             categoryCount++;
-                            string itemPath = System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString();
-                            System.IO.DirectoryInfo itemFolder = new System.IO.DirectoryInfo(itemPath + @"\images\categories\" + category.Name);
+                            System.IO.DirectoryInfo itemFolder = new System.IO.DirectoryInfo(sitePath + @"\images\categories\" + category.Name);
                             if (itemFolder != null) {
                                 folderCount = 0;
                                 foreach (System.IO.DirectoryInfo item in itemFolder.GetDirectories()) {
@@ -349,8 +340,7 @@ namespace ASP {
                             Session["s_CategoriesFound"] = "1";
                         }
                     }
-                } catch (System.IO.DirectoryNotFoundException ex) {
-                    ex.ToString();
+                } catch (System.IO.DirectoryNotFoundException) {
                 }
 
                 // This sits inside the category branch, so urgent messages are read only for site
