@@ -358,24 +358,19 @@ namespace ASP {
         /// </summary>
         public void get_slider_files() {
 
-            System.IO.DirectoryInfo folder = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString() + @"\images\slider");
-            string slider_result = null;
+            System.IO.DirectoryInfo folder = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath) + @"\images\slider");
+            string slider_result = string.Empty;
+            string testBlock = Session["s_TestBlock"].ToString();
 
-            slider_result = string.Empty;
-            string exp0 = Session["s_TestBlock"].ToString();
-
-            _Globals x = new _Globals();
+            _Globals globals = new _Globals();
             string[] strExtension = { "jpg", "png" };
             // Row 0, column 0 of the result holds the file count plus one; files are in rows 1
             // onward, with the name used here in column 4.
-            string[,] carrierfiles = x.get_sorted_file_names(folder.ToString(), strExtension, exp0);
+            string[,] carrierfiles = globals.get_sorted_file_names(folder.ToString(), strExtension, testBlock);
 
-            int noofcarrierfiles = System.Int32.Parse(carrierfiles[0, 0].ToString()) - 1;
+            int carrierFileCount = int.Parse(carrierfiles[0, 0]) - 1;
 
-            int icount;
-
-            icount = 1;
-            for (icount = 1; icount <= noofcarrierfiles; icount++) {
+            for (int icount = 1; icount <= carrierFileCount; icount++) {
                 // Each entry is a two-digit index, a two-digit name length, then the name.
                 // Example: file "a.jpg" as the first entry gives "0105a.jpg". Names of 100 or more
                 // characters would take three digits and break the fixed widths.
@@ -383,7 +378,7 @@ namespace ASP {
             }
             // The result is "PR", the count without padding, then the entries; for two files,
             // "PR2" followed by both entries.
-            Session["s_Slider"] = "PR" + noofcarrierfiles.ToString("0") + slider_result;
+            Session["s_Slider"] = "PR" + carrierFileCount.ToString("0") + slider_result;
 
         }
 
@@ -394,81 +389,77 @@ namespace ASP {
         /// </summary>
         public void get_urgent_messages() {
 
-            System.IO.DirectoryInfo folder = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath).ToString() + @"\images\UrgentMessages");
+            System.IO.DirectoryInfo folder = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(Context.Request.PhysicalPath) + @"\images\UrgentMessages");
 
             string urgent_result = string.Empty;
-            string strtemp1 = Session["s_TestBlock"].ToString();
+            string testBlock = Session["s_TestBlock"].ToString();
             
-            string dummy1 = string.Empty;
-            string dummy2 = string.Empty;
+            string fileText = string.Empty;
+            string message = string.Empty;
 
-            int no_dummy2=0;
+            int messageCount=0;
 
 
             // Read the files
-            _Globals x         = new _Globals();
+            _Globals globals   = new _Globals();
 
-            string[] strExtension;
-            strExtension       = new string[] { "txt" };
+            string[] strExtension = { "txt" };
 
-            string[,] carrierfiles = x.get_sorted_file_names(folder.ToString(), strExtension, strtemp1);
+            string[,] carrierfiles = globals.get_sorted_file_names(folder.ToString(), strExtension, testBlock);
             
-            int no_carrierfile = Int32.Parse(carrierfiles[0, 0].ToString()) - 1;
+            int carrierFileCount = int.Parse(carrierfiles[0, 0]) - 1;
 
             int pos1           = 0;
             int pos2           = 0;
 
             string text        = string.Empty;
-            bool mydatetime    = false;
 
 
             int count;
-            for (count=1; count<=no_carrierfile; count++) {
+            for (count=1; count<=carrierFileCount; count++) {
             
-            dummy1=carrierfiles[count,3].Trim();
+            fileText=carrierfiles[count,3].Trim();
             
             // The file text must read message, "^", a date whose parts are joined by "^", then
             // "]):". pos1 > 0 needs at least one character before "^" and pos2 - pos1 > 1 needs a
             // non-empty date part.
-            pos1=dummy1.IndexOf("^");
-            pos2=dummy1.IndexOf("]):");
+            pos1=fileText.IndexOf("^");
+            pos2=fileText.IndexOf("]):");
             // There should be one character before ^, otherwise ignore the file
 
             if ((pos1>0) && (pos2-pos1>1)) {
                
                // Remove the left and right brackets
-               text = dummy1.Substring(pos1+1, pos2-pos1-1);
+               text = fileText.Substring(pos1+1, pos2-pos1-1);
                
                // Convert to a valid date format
                try{	
                     // The "^" separators become "-" before parsing; text that does not parse
                     // throws and the file is skipped.
                     DateTime d = Convert.ToDateTime(text.Replace("^","-"));
-                    mydatetime=true;
                     
                     // A message appears only once its date has passed; files dated in the future
                     // are left out until then.
                     if (DateTime.Now>d) {
                      
-                     dummy2                   = dummy1.Substring(0, pos1);
+                     message                  = fileText.Substring(0, pos1);
                      
-                     no_dummy2                = no_dummy2 + 1;
+                     messageCount             = messageCount + 1;
                      // Each message is stored as a two-digit length and the text, following the
                      // two-digit message count set below. Example: messages "Hi" and "Go" give
                      // "0202Hi02Go".
-                     urgent_result            = urgent_result  + dummy2.Length.ToString("00") + dummy2;
+                     urgent_result            = urgent_result  + message.Length.ToString("00") + message;
 
                     }
                     
 
                 }catch{
-                    mydatetime=false;
                 }
 
             }
             }
 
-            Session["s_UrgentMessages"] = no_dummy2.ToString("00") + urgent_result;
+            Session["s_UrgentMessages"] = messageCount.ToString("00") + urgent_result;
 
         }
 
