@@ -467,85 +467,80 @@ namespace ASP {
 
 
         /// <summary>
-        /// logo()
+        /// Appends an event, with its time and the visitor's IP, to settings_global/log.xml.
         /// </summary>
         /// <param name="strIP"></param>
         /// <param name="strEvent"></param>
         public void logo_sub(string strIP, string strEvent) {
             //I/O
 
-            string strEvent2 = strEvent;
-            // Setting za to 11 ends the loop after a successful save. On failure za rises by 2 per
-            // pass, so there are at most five attempts, at za = 1, 3, 5, 7 and 9.
-            for (int za = 1; za <= 10; za++) {
+            string eventText = strEvent;
+            // Setting attempt to 11 ends the loop after a successful save. On failure attempt rises
+            // by 2 per pass, so there are at most five attempts, at 1, 3, 5, 7 and 9.
+            for (int attempt = 1; attempt <= 10; attempt++) {
                 try {
-                    XElement logo = XElement.Load(System.Web.HttpContext.Current.Server.MapPath("~/settings_global/log.xml"));
+                    XElement log = XElement.Load(System.Web.HttpContext.Current.Server.MapPath("~/settings_global/log.xml"));
                     // An event line is the timestamp to the tenth of a microsecond, the IP and the
                     // event, separated by "|".
-                    XElement logME = new XElement("Event", (new XText(System.DateTime.Now.ToString("yyyyMMddHHmmssfffffff") + "|" + strIP + "|" + strEvent2)));
-                    logo.Add(logME);
-                    logo.Save(System.Web.HttpContext.Current.Server.MapPath("~/settings_global/log.xml"));
+                    XElement logEvent = new XElement("Event", (new XText(System.DateTime.Now.ToString("yyyyMMddHHmmssfffffff") + "|" + strIP + "|" + eventText)));
+                    log.Add(logEvent);
+                    log.Save(System.Web.HttpContext.Current.Server.MapPath("~/settings_global/log.xml"));
 
-                    za = 11;
-                } catch (Exception ex) {
-                    za = za + 1;
+                    attempt = 11;
+                } catch (Exception) {
+                    attempt = attempt + 1;
                     // Later attempts log the event with " (a:" and the attempt counter appended,
                     // so a line that needed retries can be told apart.
-                    strEvent2 = strEvent + " (a:" + za.ToString();
-                    ex.ToString();
+                    eventText = strEvent + " (a:" + attempt.ToString();
                 }
             }
         }
 
 
         /// <summary>
-        /// statistics()
+        /// Counts a hit on a key of a group element in settings_global/settings_sub.xml.
         /// </summary>
         /// <param name="strElement1"></param>
         /// <param name="strElement2"></param>
         public void stati_sub(string strElement1, string strElement2) {
             //I/O
-            string strElement1a = strElement1;
             // Both names are lower-cased and stripped of "[s]" before they are used as element
             // names, so counts for "Page[s]" and "page" land in the same element.
-            strElement1a        = strElement1a.ToLower().Replace("[s]", String.Empty);
+            string group        = strElement1.ToLower().Replace("[s]", String.Empty);
 
-            string strElement2a = strElement2;
-            strElement2a        = strElement2a.ToLower().Replace("[s]", String.Empty);           
+            string keyText      = strElement2.ToLower().Replace("[s]", String.Empty);
             
-            string[] strArray   = SplitStringByString(strElement2a, "|");
-            int intArray        = strArray.Length;
-            string strElement2b = string.Empty;
+            string[] keyParts   = SplitStringByString(keyText, "|");
+            int partCount       = keyParts.Length;
 
-            strElement2b        = strArray[0];
+            string key          = keyParts[0];
             // Only the first four "|"-separated parts are kept. Example: "a|b|c|d|e" becomes
             // "a|b|c|d"; with no "|" the whole value is kept.
-            for (int za = 1; za <= Math.Min(3, intArray - 1); za++) {
-                strElement2b    = strElement2b + "|" + strArray[za];
+            for (int part = 1; part <= Math.Min(3, partCount - 1); part++) {
+                key             = key + "|" + keyParts[part];
             }
 
 
-            // This uses the same retry pattern as logging: at most five attempts, and za = 11 ends
-            // the loop after a successful save.
-            for (int za = 1; za <= 10; za++) {
+            // This uses the same retry pattern as logging: at most five attempts, and attempt = 11
+            // ends the loop after a successful save.
+            for (int attempt = 1; attempt <= 10; attempt++) {
                 try {
-                    XElement stati = XElement.Load(System.Web.HttpContext.Current.Server.MapPath("~/settings_global/settings_sub.xml"));
+                    XElement statistics = XElement.Load(System.Web.HttpContext.Current.Server.MapPath("~/settings_global/settings_sub.xml"));
 
-                    // The group element strElement1a must already exist in settings_sub.xml; if it
-                    // is missing, the access throws and counts as a failed attempt.
-                    if (stati.Element(strElement1a).Element(strElement2b) != null) {
-                        int statiVal = int.Parse(stati.Element(strElement1a).Element(strElement2b).Value) + 1;
-                        stati.Element(strElement1a).SetElementValue(strElement2b, statiVal.ToString());
+                    // The group element must already exist in settings_sub.xml; if it is missing,
+                    // the access throws and counts as a failed attempt.
+                    if (statistics.Element(group).Element(key) != null) {
+                        int count = int.Parse(statistics.Element(group).Element(key).Value) + 1;
+                        statistics.Element(group).SetElementValue(key, count.ToString());
                     } else {
                         // The first hit on a key creates it with the value "1"; later hits
                         // increment the stored integer.
-                        stati.Element(strElement1a).SetElementValue(strElement2b, "1");
+                        statistics.Element(group).SetElementValue(key, "1");
                     }
-                    stati.Save(System.Web.HttpContext.Current.Server.MapPath("~/settings_global/settings_sub.xml"));
-                    za = 11;
-                } catch (Exception ex) {
-                    za = za + 1;
-                    ex.ToString();
+                    statistics.Save(System.Web.HttpContext.Current.Server.MapPath("~/settings_global/settings_sub.xml"));
+                    attempt = 11;
+                } catch (Exception) {
+                    attempt = attempt + 1;
                 }
             }
         }
