@@ -547,64 +547,60 @@ namespace ASP {
             
 
         /// <summary>
-        /// SplitStringByString()
+        /// Splits a string at each occurrence of a separator string.
         /// </summary>
         /// <param name="strToSplit"></param>
         /// <param name="strSplitter"></param>
         /// <returns></returns>
         public string[] SplitStringByString(string strToSplit, string strSplitter) {
-            string[] strRet;
-
-            strRet = strToSplit_Split(strToSplit, strSplitter);
-
-            return strRet;
+            return SplitAtSeparator(strToSplit, strSplitter);
         }
 
 
         /// <summary>
-        /// strToSplit_Split((ByVal strToSplit As String, strSplitter As String))
+        /// Splits strToSplit at each occurrence of strSplitter, keeping empty parts.
         /// </summary>
         /// <param name="strToSplit"></param>
         /// <param name="strSplitter"></param>
         /// <returns></returns>
-        private string[] strToSplit_Split(string strToSplit, string strSplitter) {
-            int On_count = 0;
-            int mylength = 0;
+        private string[] SplitAtSeparator(string strToSplit, string strSplitter) {
+            int matchCount = 0;
+            int searchFrom = 0;
 
             // There can never be more separators than characters, so one slot per character plus
             // one is enough for the match positions.
-            int[] pdyn = new int[strToSplit.Length + 1];
-            while (mylength < strToSplit.Length) {
-                int tmp = strToSplit.IndexOf(strSplitter, mylength);
-                if (tmp != -1) {
-                    pdyn[On_count++] = tmp;
+            int[] matchPositions = new int[strToSplit.Length + 1];
+            while (searchFrom < strToSplit.Length) {
+                int match = strToSplit.IndexOf(strSplitter, searchFrom);
+                if (match != -1) {
+                    matchPositions[matchCount++] = match;
                     // The search resumes after the whole separator, so matches never overlap.
                     // Example: "|||" split by "||" finds one match at 0.
-                    mylength = tmp + strSplitter.Length;
+                    searchFrom = match + strSplitter.Length;
                 } else {
-                    mylength = strToSplit.Length;
+                    searchFrom = strToSplit.Length;
                 }
 
             }
 
-            string[] res = new string[On_count + 1];
+            string[] parts = new string[matchCount + 1];
             //Copy matches into array.
-            if (On_count == 0) {
+            if (matchCount == 0) {
                 // With no separator, the result is the input as a single element; an empty input
                 // gives one empty string.
-                res[0] = strToSplit;
+                parts[0] = strToSplit;
 
             } else {
-                On_count = On_count - 1;
+                matchCount = matchCount - 1;
                 // n matches give n + 1 parts, including empty ones. Example: "a||b" split by "|"
                 // gives "a", "" and "b", and "a|" gives "a" and "".
-                res[0] = strToSplit.Substring(0, pdyn[0]);
-                for (int i = 0; i < On_count; i++) {
-                    res[i + 1] = strToSplit.Substring((pdyn[i] + strSplitter.Length), (pdyn[i + 1] - pdyn[i] - strSplitter.Length));
+                parts[0] = strToSplit.Substring(0, matchPositions[0]);
+                for (int i = 0; i < matchCount; i++) {
+                    parts[i + 1] = strToSplit.Substring((matchPositions[i] + strSplitter.Length), (matchPositions[i + 1] - matchPositions[i] - strSplitter.Length));
                 }
-                res[On_count + 1] = strToSplit.Substring(pdyn[On_count] + strSplitter.Length);
+                parts[matchCount + 1] = strToSplit.Substring(matchPositions[matchCount] + strSplitter.Length);
             }
-            return res;
+            return parts;
         }
 
 
