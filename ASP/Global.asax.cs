@@ -605,49 +605,48 @@ namespace ASP {
 
 
         /// <summary>
-        /// get_html_text_func()
+        /// Returns the text of a file of the site between its start and stop markers.
         /// </summary>
         /// <param name="fileName"></param>
         /// <returns></returns>
         public string get_html_text_func(string fileName) {
-            string fileNameX = fileName;
-            FileInfo f = new FileInfo(System.Web.HttpContext.Current.Server.MapPath(fileNameX));
-            string tmp = string.Empty;
+            FileInfo file = new FileInfo(System.Web.HttpContext.Current.Server.MapPath(fileName));
+            string text = string.Empty;
 
-            if (f.Exists) {
-                string target = f.ToString();
-                string strFind = "<!--start-->";
-                string strFind2 = "<!--stop-->";
+            if (file.Exists) {
+                string target = file.ToString();
+                string startMarker = "<!--start-->";
+                string stopMarker = "<!--stop-->";
 
-                int itemp1 = 0, itemp2 = 0;
+                int start = 0, stop = 0;
 
-                StreamReader sr;
-                string strS1 = string.Empty;
-                sr = new StreamReader(target);
+                StreamReader reader;
+                string content = string.Empty;
+                reader = new StreamReader(target);
 
-                strS1 = sr.ReadToEnd();
-                sr.Close();
+                content = reader.ReadToEnd();
+                reader.Close();
 
-                // The markers are found case-insensitively; itemp1 then moves to the ">" that
+                // The markers are found case-insensitively; start then moves to the ">" that
                 // closes "<!--start-->", so the text returned begins just after the marker.
-                itemp1 = strS1.ToLower().IndexOf(strFind);
+                start = content.ToLower().IndexOf(startMarker);
 
-                if (itemp1 >= 0) {
-                    itemp1 = strS1.IndexOf(">", itemp1);
-                    itemp2 = strS1.ToLower().IndexOf(strFind2, itemp1);
+                if (start >= 0) {
+                    start = content.IndexOf(">", start);
+                    stop = content.ToLower().IndexOf(stopMarker, start);
 
                     // Without a stop marker, everything after the start marker is returned. A
                     // missing file or a missing start marker returns an empty string.
-                    if (itemp2 < 0) {
-                        itemp2 = strS1.Length;
+                    if (stop < 0) {
+                        stop = content.Length;
                     }
 
-                    tmp = strS1.Substring(itemp1 + 1, itemp2 - itemp1 - 1);
+                    text = content.Substring(start + 1, stop - start - 1);
                 }
 
             }
 
-            return tmp;
+            return text;
 
         }
 
@@ -1712,11 +1711,11 @@ namespace ASP {
             Session["s_Header"] = string.Empty;
             string line = string.Empty;
 
-            string fileXML1 = Server.MapPath("~/images/meta_data") + "/announcement.txt";
+            string announcementFile = Server.MapPath("~/images/meta_data") + "/announcement.txt";
 
-            if (File.Exists(fileXML1)) {
+            if (File.Exists(announcementFile)) {
                 try {
-                    TextReader tr = new StreamReader(fileXML1);
+                    TextReader tr = new StreamReader(announcementFile);
 
                     // Only the first line is used, cut to 160 characters; an empty first line is
                     // logged instead.
@@ -1731,12 +1730,10 @@ namespace ASP {
                         }
 
                     } else {
-                        string pageEvent1 = "Found announcement.txt and empty file.";
-                        logo_sub(pageUserHostAddress, pageEvent1);
+                        logo_sub(pageUserHostAddress, "Found announcement.txt and empty file.");
                     }
                 } catch {
-                    string pageEvent2 = "Found announcement.txt but unable to read.";
-                    logo_sub(pageUserHostAddress, pageEvent2);
+                    logo_sub(pageUserHostAddress, "Found announcement.txt but unable to read.");
                 }
             }
 
@@ -1745,11 +1742,11 @@ namespace ASP {
             string line2 = string.Empty;
 
             // Header
-            string fileXML2 = Server.MapPath("~/images/meta_data") + "/header.txt";
+            string headerFile = Server.MapPath("~/images/meta_data") + "/header.txt";
 
-            if (File.Exists(fileXML2)) {
+            if (File.Exists(headerFile)) {
                 try {
-                    TextReader tr = new StreamReader(fileXML2);
+                    TextReader tr = new StreamReader(headerFile);
 
                     line2 = tr.ReadLine();
                     tr.Close();
@@ -1763,12 +1760,10 @@ namespace ASP {
                         }
 
                     } else {
-                        string pageEvent3 = "Found header.txt and empty file.";
-                        logo_sub(pageUserHostAddress, pageEvent3);
+                        logo_sub(pageUserHostAddress, "Found header.txt and empty file.");
                     }
                 } catch {
-                    string pageEvent4 = "Found header.txt but unable to read.";
-                    logo_sub(pageUserHostAddress, pageEvent4);
+                    logo_sub(pageUserHostAddress, "Found header.txt but unable to read.");
                 }
             }
 
