@@ -1927,9 +1927,9 @@ namespace ASP {
 
 
         /// <summary>
-        /// ReDim 1 = elements
+        /// Resizes a string array, keeping the elements that fit.
         /// </summary>
-        /// <param id="arrArray"></param>
+        /// <param name="arrArray"></param>
         /// <param name="arrLength"></param>
         public void ReDim(ref string[] arrArray, int arrLength) {
             string[] tempArray = new string[arrLength];
@@ -1947,10 +1947,11 @@ namespace ASP {
         }
 
         /// <summary>
-        /// ReDim 2 = array in 2d strings
+        /// Resizes a two-dimensional string array, copying its elements in flat (row-major) order.
         /// </summary>
-        /// <param id="arrArray2d"></param>
-        /// <param name="arrLength"></param>
+        /// <param name="arrArray"></param>
+        /// <param name="arrRowLength"></param>
+        /// <param name="arrColLength"></param>
         public void ReDim2dim(ref string[,] arrArray, int arrRowLength, int arrColLength) {
             string[,] tempArray = new string[arrRowLength, arrColLength];
 
