@@ -708,14 +708,14 @@ namespace ASP {
                 // keeps the flat copy in ReDim2dim aligned row by row.
                 ReDim2dim(ref strResizeArray, intResizeArray + 1, 7);
 
-                strResizeArray[intResizeArray, 1] = dr.GetString(dr.GetOrdinal("iUserID")).ToString();
-                strResizeArray[intResizeArray, 2] = dr.GetString(dr.GetOrdinal("sEmail")).ToString();
-                strResizeArray[intResizeArray, 3] = dr.GetString(dr.GetOrdinal("sUsername")).ToString();
+                strResizeArray[intResizeArray, 1] = dr.GetString(dr.GetOrdinal("iUserID"));
+                strResizeArray[intResizeArray, 2] = dr.GetString(dr.GetOrdinal("sEmail"));
+                strResizeArray[intResizeArray, 3] = dr.GetString(dr.GetOrdinal("sUsername"));
 
-                strResizeArray[intResizeArray, 4] = dr.GetString(dr.GetOrdinal("sEntityType")).ToString();
+                strResizeArray[intResizeArray, 4] = dr.GetString(dr.GetOrdinal("sEntityType"));
 
-                strResizeArray[intResizeArray, 5] = dr.GetString(dr.GetOrdinal("sActive")).ToString();
-                strResizeArray[intResizeArray, 6] = dr.GetString(dr.GetOrdinal("sMyLevel")).ToString();
+                strResizeArray[intResizeArray, 5] = dr.GetString(dr.GetOrdinal("sActive"));
+                strResizeArray[intResizeArray, 6] = dr.GetString(dr.GetOrdinal("sMyLevel"));
 
 
             }
@@ -843,23 +843,23 @@ namespace ASP {
 
                 ReDim2dim(ref strResizeArray, intResizeArray + 1, 14);
 
-                strResizeArray[intResizeArray, 1]          = dr.GetString(dr.GetOrdinal("iUserID")).ToString();
-                strResizeArray[intResizeArray, 2]          = dr.GetString(dr.GetOrdinal("sEmail")).ToString();
-                strResizeArray[intResizeArray, 3]          = dr.GetString(dr.GetOrdinal("sFullName")).ToString();
-                strResizeArray[intResizeArray, 4]          = dr.GetString(dr.GetOrdinal("sAddress")).ToString();
+                strResizeArray[intResizeArray, 1]          = dr.GetString(dr.GetOrdinal("iUserID"));
+                strResizeArray[intResizeArray, 2]          = dr.GetString(dr.GetOrdinal("sEmail"));
+                strResizeArray[intResizeArray, 3]          = dr.GetString(dr.GetOrdinal("sFullName"));
+                strResizeArray[intResizeArray, 4]          = dr.GetString(dr.GetOrdinal("sAddress"));
                 // Only the password may be NULL and is read as an empty string; NULL in any other
                 // column read here throws.
                 if (!dr.IsDBNull(dr.GetOrdinal("sPassword"))) {
-                    strResizeArray[intResizeArray, 5]      = dr.GetString(dr.GetOrdinal("sPassword")).ToString();
+                    strResizeArray[intResizeArray, 5]      = dr.GetString(dr.GetOrdinal("sPassword"));
                 } else {
                     strResizeArray[intResizeArray, 5]      = "";
                 }
-                strResizeArray[intResizeArray, 6]          = dr.GetString(dr.GetOrdinal("iEntityTypeID")).ToString();
-                strResizeArray[intResizeArray, 7]          = dr.GetString(dr.GetOrdinal("sUserName")).ToString();
+                strResizeArray[intResizeArray, 6]          = dr.GetString(dr.GetOrdinal("iEntityTypeID"));
+                strResizeArray[intResizeArray, 7]          = dr.GetString(dr.GetOrdinal("sUserName"));
                 strResizeArray[intResizeArray, 8]          = dr.GetInt32(dr.GetOrdinal("iLocalID")).ToString();
-                strResizeArray[intResizeArray, 9]          = dr.GetString(dr.GetOrdinal("sAccountInfo")).ToString();
+                strResizeArray[intResizeArray, 9]          = dr.GetString(dr.GetOrdinal("sAccountInfo"));
                 strResizeArray[intResizeArray, 10]         = dr.GetDateTime(dr.GetOrdinal("tDateCreated")).ToString();
-                strResizeArray[intResizeArray, 11]         = dr.GetString(dr.GetOrdinal("sActive")).ToString();
+                strResizeArray[intResizeArray, 11]         = dr.GetString(dr.GetOrdinal("sActive"));
                 strResizeArray[intResizeArray, 12]         = dr.GetDateTime(dr.GetOrdinal("tDateModified")).ToString();
                 strResizeArray[intResizeArray, 13]         = dr.GetInt32(dr.GetOrdinal("iGroupID")).ToString();
             }
@@ -1221,7 +1221,7 @@ namespace ASP {
 
                 ReDim(ref strResizeArray, intResizeArray);
 
-                strResizeArray[intResizeArray - 1] = dr.GetString(dr.GetOrdinal("iUserID")).ToString();
+                strResizeArray[intResizeArray - 1] = dr.GetString(dr.GetOrdinal("iUserID"));
             }
 
             dr.Close();
@@ -1449,14 +1449,14 @@ namespace ASP {
 
                 ReDim2dim(ref strResizeArray, intResizeArray + 1, 7);
 
-                strResizeArray[intResizeArray, 1] = dr.GetString(dr.GetOrdinal("sGroupName")).ToString();
-                strResizeArray[intResizeArray, 2] = dr.GetString(dr.GetOrdinal("sDescription")).ToString();
-                strResizeArray[intResizeArray, 3] = dr.GetString(dr.GetOrdinal("iLevel")).ToString();
+                strResizeArray[intResizeArray, 1] = dr.GetString(dr.GetOrdinal("sGroupName"));
+                strResizeArray[intResizeArray, 2] = dr.GetString(dr.GetOrdinal("sDescription"));
+                strResizeArray[intResizeArray, 3] = dr.GetString(dr.GetOrdinal("iLevel"));
 
-                strResizeArray[intResizeArray, 4] = dr.GetString(dr.GetOrdinal("fkUserID")).ToString();
+                strResizeArray[intResizeArray, 4] = dr.GetString(dr.GetOrdinal("fkUserID"));
 
-                strResizeArray[intResizeArray, 5] = dr.GetString(dr.GetOrdinal("tDateCreated")).ToString();
-                strResizeArray[intResizeArray, 6] = dr.GetString(dr.GetOrdinal("tDateModified")).ToString();
+                strResizeArray[intResizeArray, 5] = dr.GetString(dr.GetOrdinal("tDateCreated"));
+                strResizeArray[intResizeArray, 6] = dr.GetString(dr.GetOrdinal("tDateModified"));
 
 
             }
@@ -1548,16 +1548,16 @@ namespace ASP {
 
                 // Array element 0 is later used for return status
 
-                strResizeArray[1] = dr.GetString(dr.GetOrdinal("sGroupName")).ToString();
-                strResizeArray[2] = dr.GetString(dr.GetOrdinal("sDescription")).ToString();
-                strResizeArray[3] = dr.GetString(dr.GetOrdinal("iLevel")).ToString();
+                strResizeArray[1] = dr.GetString(dr.GetOrdinal("sGroupName"));
+                strResizeArray[2] = dr.GetString(dr.GetOrdinal("sDescription"));
+                strResizeArray[3] = dr.GetString(dr.GetOrdinal("iLevel"));
 
                 strResizeArray[4] = dr.GetInt32(dr.GetOrdinal("fkUserID")).ToString();
 
-                strResizeArray[5] = dr.GetString(dr.GetOrdinal("sActive")).ToString();
+                strResizeArray[5] = dr.GetString(dr.GetOrdinal("sActive"));
 
                 strResizeArray[6] = dr.GetDateTime(dr.GetOrdinal("tDateCreated")).ToString();
-                strResizeArray[7] = dr.GetString(dr.GetOrdinal("tDateModified")).ToString();
+                strResizeArray[7] = dr.GetString(dr.GetOrdinal("tDateModified"));
                 strResizeArray[8] = dr.GetDateTime(dr.GetOrdinal("tDateLastChanged")).ToString();
             }
 
@@ -1620,7 +1620,7 @@ namespace ASP {
 
                 ReDim(ref strResizeArray, intResizeArray);
 
-                strResizeArray[intResizeArray - 1] = dr.GetString(dr.GetOrdinal("sGroupName")).ToString();
+                strResizeArray[intResizeArray - 1] = dr.GetString(dr.GetOrdinal("sGroupName"));
             }
 
             dr.Close();
@@ -1684,9 +1684,9 @@ namespace ASP {
 
                 ReDim2dim(ref strResizeArray, intResizeArray, 4);
 
-                strResizeArray[intResizeArray - 1, 1] = dr.GetString(dr.GetOrdinal("sGroupName")).ToString();
-                strResizeArray[intResizeArray - 1, 2] = dr.GetString(dr.GetOrdinal("sDescription")).ToString();
-                strResizeArray[intResizeArray - 1, 3] = dr.GetString(dr.GetOrdinal("sActive")).ToString();
+                strResizeArray[intResizeArray - 1, 1] = dr.GetString(dr.GetOrdinal("sGroupName"));
+                strResizeArray[intResizeArray - 1, 2] = dr.GetString(dr.GetOrdinal("sDescription"));
+                strResizeArray[intResizeArray - 1, 3] = dr.GetString(dr.GetOrdinal("sActive"));
             }
 
             dr.Close();
