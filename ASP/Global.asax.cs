@@ -66,7 +66,7 @@ namespace ASP {
 
        
         /// <summary>
-        /// Reads the Carrier Site settings settings settings.xml file.
+        /// Reads the Carrier Site settings file settings.xml.
         /// </summary>
         void global_settings_read() { 
 
