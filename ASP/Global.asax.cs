@@ -616,11 +616,8 @@ namespace ASP {
 
                 int start = 0, stop = 0;
 
-                StreamReader reader;
-                string content = string.Empty;
-                reader = new StreamReader(target);
-
-                content = reader.ReadToEnd();
+                StreamReader reader = new StreamReader(target);
+                string content = reader.ReadToEnd();
                 reader.Close();
 
                 // The markers are found case-insensitively; start then moves to the ">" that
