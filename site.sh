@@ -71,7 +71,7 @@ http {
 CONF
     nginx -c "$run/nginx.conf" -p "$run/nginx"
     for _ in $(seq 120); do
-        curl -s -o /dev/null "http://127.0.0.1:$port/errorpagebase.aspx" && return 0
+        curl -sf -o /dev/null "http://127.0.0.1:$port/errorpagebase.aspx" && return 0
         sleep 1
     done
     echo "the site did not start; logs in $run" >&2
